@@ -59,7 +59,7 @@ namespace devstd
                 Intel = new Dictionary<string, INTELIDATA>();
                 Reps = new Dictionary<String, DecodeReport>();
                 AID = new Dictionary<string, AssemblyIntellisenseData>();
-                String[] intell = File.ReadAllLines(Application.StartupPath+"\\Data\\Keywords.dat");
+                String[] intell = File.ReadAllLines(Path.Combine(Application.StartupPath, "Data", "Keywords.dat"));
                 foreach (String q in intell)
                 {
                     if (q.StartsWith(","))
