@@ -728,12 +728,12 @@ namespace devstd
         public static string GetWordBeforePosition(string line, int pos, bool limited)
         {
             string rest = "";
-            if (pos > 0)
+            if (pos >= 0)
             {
                 int n = pos;
                 if (limited == false)
                 {
-                    while (n > 0 && (char.IsLetterOrDigit(line[n]) || char.IsPunctuation(line[n])))
+                    while (n >= 0 && (char.IsLetterOrDigit(line[n]) || char.IsPunctuation(line[n])))
                     {
                         rest = rest.Insert(0, line[n] + "");
                         n--;
@@ -741,7 +741,7 @@ namespace devstd
                 }
                 else
                 {
-                    while (n > 0 && (char.IsLetterOrDigit(line[n]) == true))
+                    while (n >= 0 && (char.IsLetterOrDigit(line[n]) == true))
                     {
                         rest = rest.Insert(0, line[n] + "");
                         n--;
