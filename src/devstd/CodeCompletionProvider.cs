@@ -582,7 +582,7 @@ namespace devstd
                     String[] ls = lastword.Split('.');
                     bool assign = false;
                     bool att = true;
-                    ReflectSelf(ls, file, ref intelwindow, ref assign, ref att , methodname);
+                    ReflectSelf(ls, file, ref intelwindow, ref assign, ref att , classname);
                 }
                 else
                 {
@@ -795,7 +795,7 @@ namespace devstd
                     String[] ls = lastword.Split('.');
                     bool f1 = true;
                     bool att = false;
-                    ReflectSelf(ls, file, ref intelwindow, ref f1, ref att, methodname);
+                    ReflectSelf(ls, file, ref intelwindow, ref f1, ref att, classname);
                 }
             }
             else if (state == 4)
@@ -838,7 +838,7 @@ namespace devstd
                     String[] ls = lastword.Split('.');
                     bool f = false;
                     bool att = false;
-                    ReflectSelf(ls, file, ref intelwindow, ref f, ref att , methodname);
+                    ReflectSelf(ls, file, ref intelwindow, ref f, ref att , classname);
                 }
                 else
                 {
