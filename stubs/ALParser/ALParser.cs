@@ -6,11 +6,11 @@ namespace ALParser
 {
     public class ALParser
     {
-        static readonly Parser parser = new Parser(new EvsavelGrammar());
+        static readonly LanguageData language = new LanguageData(new EvsavelGrammar());
 
         public static ParseTree ParseTree(string source)
         {
-            return parser.Parse(source);
+            return new Parser(language).Parse(source);
         }
     }
 
