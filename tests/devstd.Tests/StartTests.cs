@@ -7,6 +7,12 @@ using Xunit;
 
 public class StartTests
 {
+    // A key as the editor receives it: its KeyDown handlers run.
+    static void Press(Control control, Keys key)
+    {
+        typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new KeyEventArgs(key) });
+    }
+
     [Fact]
     public void TypingSelfDotInAMethodListsTheClassAndEnterInserts()
     {
@@ -25,8 +31,23 @@ public class StartTests
         Assert.Contains("Add", shown);
 
         text.SelectedText = "ok";
-        typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(text, new object[] { new KeyEventArgs(Keys.Enter) });
+        Press(text, Keys.Enter);
         Assert.Contains("\n            self.okButton\n", text.Text);
         form.Close();
+    }
+
+    [Fact]
+    public void CtrlSSavesAndOffersTheNewMembers()
+    {
+        string file = System.IO.Path.GetTempFileName();
+        System.IO.File.Copy(DecodeTests.Sample, file, true);
+        frmMain form = new frmMain(new[] { file });
+        var text = form.textArea;
+        text.Select(text.Text.IndexOf("public Button"), 0);
+        text.SelectedText = "public string zeta;\n";
+        Press(text, Keys.Control | Keys.S);
+
+        Assert.Contains("public string zeta;", System.IO.File.ReadAllText(file));
+        Assert.Contains("zeta", form.provider.GetIntellisenseData(4, file, "self", "MainWindow", "Add").Keys);
     }
 }
