@@ -74,7 +74,7 @@ namespace devstd
         /// <summary>Reads the caret's line and opens the completion list for it.</summary>
         internal void ShowCompletion(char key)
         {
-            if (completionWindow != null && !completionWindow.IsDisposed)
+            if (completionWindow != null)
             {
                 completionWindow.Close();
             }

@@ -44,7 +44,6 @@ namespace ALParser
             var modifiers_opt = new NonTerminal("modifiers_opt");
             var modifier = new NonTerminal("modifier");
             var bases_opt = new NonTerminal("bases_opt");
-            var base_list = new NonTerminal("base_list");
             var class_body = new NonTerminal("class_body");
             var member_declarations_opt = new NonTerminal("member_declarations_opt");
             var member_declaration = new NonTerminal("member_declaration");
@@ -109,8 +108,7 @@ namespace ALParser
             class_declaration.Rule = member_header + "class" + Identifier + bases_opt + class_body;
             interface_declaration.Rule = member_header + "interface" + Identifier + bases_opt + class_body;
             delegate_declaration.Rule = member_header + "delegate" + type_ref + Identifier + formal_parameter_list_par + ";";
-            bases_opt.Rule = Empty | ":" + base_list;
-            MakePlusRule(base_list, comma, qualified_identifier);
+            bases_opt.Rule = Empty | ":" + qualified_identifier;
             class_body.Rule = "{" + member_declarations_opt + "}";
             MakeStarRule(member_declarations_opt, member_declaration);
             member_declaration.Rule = field_declaration | property_declaration | event_declaration | method_declaration | constructor_declaration;
