@@ -604,8 +604,7 @@ namespace devstd
                 }
                 res = hit < pos && quit > pos;
 
-                line = line.Remove(quit, 1);
-                quit = line.IndexOf('"');
+                quit = line.IndexOf('"', quit + 1);
             }
 
             return res;

@@ -7,6 +7,7 @@ public class LineReaderTests
     public void IsInString()
     {
         Assert.True(IntellisenseManager.IsInString("s = \"hello\";", 7));
+        Assert.True(IntellisenseManager.IsInString("s = \"hello\";", 9));
         Assert.False(IntellisenseManager.IsInString("s = \"hello\";", 11));
         Assert.False(IntellisenseManager.IsInString("s = t;", 4));
     }
