@@ -92,7 +92,7 @@ namespace devstd
 
                                     if (nodchld.ChildNodes.Count > 0)
                                     {
-                                        FetchAndCollectIdentifiers(sb, nodchld);
+                                        sb.Append(nodchld.FindTokenAndGetText());
                                     }
                                     name = sb.ToString();
                                 }
@@ -132,7 +132,7 @@ namespace devstd
 
                     if (nod.ChildNodes.Count > 0)
                     {
-                        FetchAndCollectIdentifiers(sb, nod);
+                        sb.Append(nod.FindTokenAndGetText());
                     }
                     d.name = sb.ToString();
                 }

@@ -51,6 +51,7 @@ namespace ALParser
             var type_ref = new NonTerminal("type_ref");
             var field_declaration = new NonTerminal("field_declaration");
             var variable_declarators = new NonTerminal("variable_declarators");
+            var variable_declarator = new NonTerminal("variable_declarator");
             var initializer_opt = new NonTerminal("initializer_opt");
             var property_declaration = new NonTerminal("property_declaration");
             var qual_name_with_targs = new NonTerminal("qual_name_with_targs");
@@ -116,8 +117,9 @@ namespace ALParser
             builtin_type.Rule = ToTerm("sub") | "integer" | "shortint" | "longint" | "uinteger" | "ulongint" | "ushortint" | "object" | "string"
                 | "char" | "byte" | "sbyte" | "boolean" | "real" | "decimal" | "float";
             type_ref.Rule = qualified_identifier | builtin_type;
-            field_declaration.Rule = member_header + type_ref + variable_declarators + initializer_opt + ";";
-            variable_declarators.Rule = Identifier;
+            field_declaration.Rule = member_header + type_ref + variable_declarators + ";";
+            MakePlusRule(variable_declarators, comma, variable_declarator);
+            variable_declarator.Rule = Identifier + initializer_opt;
             initializer_opt.Rule = Empty | "=" + expression;
             property_declaration.Rule = member_header + type_ref + qual_name_with_targs + "{" + accessors + "}";
             qual_name_with_targs.Rule = Identifier;
@@ -137,9 +139,9 @@ namespace ALParser
             MakeStarRule(statements_opt, statement);
             statement.Rule = block | declaration_statement | expression_statement | if_statement | while_statement | return_statement;
             declaration_statement.Rule = local_variable_declaration + ";";
-            local_variable_declaration.Rule = local_variable_type + local_variable_declarators + initializer_opt;
+            local_variable_declaration.Rule = local_variable_type + local_variable_declarators;
             local_variable_type.Rule = qualified_identifier | builtin_type;
-            local_variable_declarators.Rule = Identifier;
+            MakePlusRule(local_variable_declarators, comma, variable_declarator);
             expression_statement.Rule = expression + ";";
             if_statement.Rule = "if" + ToTerm("(") + expression + ")" + statement
                 | "if" + ToTerm("(") + expression + ")" + statement + PreferShiftHere() + "else" + statement;

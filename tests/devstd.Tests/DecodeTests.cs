@@ -37,6 +37,17 @@ public class DecodeTests
     }
 
     [Fact]
+    public void DecodeSourceFile_NamesTheFirstDeclaratorOnly()
+    {
+        IntellisenseManager.Initialize();
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, "namespace A { class B { integer a = c, d; sub M() { integer x = a + c, y; } } }");
+        CDA b = IntellisenseManager.DecodeSourceFile(file).Classes.Single();
+        Assert.Equal("a", b.Fields.Single().name);
+        Assert.Equal("x", b.Methods.Single().LocalVars.Keys.Single());
+    }
+
+    [Fact]
     public void DecodeSourceFile_SyntaxErrorIsNotReady()
     {
         string file = Path.GetTempFileName();
