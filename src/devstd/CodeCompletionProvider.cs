@@ -53,7 +53,7 @@ namespace devstd
                 DT.Add("char", "Char");
                 DT.Add("real", "Double");
                 DT.Add("decimal", "Decimal");
-                DT.Add("float", "Float");
+                DT.Add("float", "Single");
 
                 IntellisenseManager.Initialize();
                 Intel = new Dictionary<string, INTELIDATA>();
@@ -134,7 +134,7 @@ namespace devstd
                                     assign = true;
                                     return ef.EventHandlerType.Name;
                                 }
-                                MethodInfo mf = root.GetMethod(word);
+                                MethodInfo mf = Array.Find(root.GetMethods(), m => m.Name == word);
                                 if (mf != null)
                                 {
                                     return mf.ReturnType.Name;

@@ -65,6 +65,8 @@ public class ProviderTests
         Assert.Contains("Show", Get(4, "MessageBox").Keys);
         Assert.Contains("Trim", Get(4, "self.Text").Keys);
         Assert.Contains("Length", Get(4, "label").Keys);
+        Assert.Contains("Parse", Get(4, "float").Keys);
+        Assert.Contains("GetType", Get(4, "self.Invoke").Keys);
     }
 
     [Fact]
