@@ -82,6 +82,10 @@ namespace devstd
         private string ReturnElementType(Type root, string word, string file , ref bool assign)
         {
             string r = "";
+            if (Reps.ContainsKey(file) == false)
+            {
+                return r;
+            }
 
                 foreach (CDA q in Reps[file].Classes)
                 {
@@ -771,14 +775,17 @@ namespace devstd
             else if (state == 3)
             {
                 String type = "";
-                foreach (CDA q in Reps[file].Classes)
+                if (Reps.ContainsKey(file))
                 {
-
-                    foreach (IDA w in q.Events)
+                    foreach (CDA q in Reps[file].Classes)
                     {
-                        if (w.name == lastword)
+
+                        foreach (IDA w in q.Events)
                         {
-                            type = w.type;
+                            if (w.name == lastword)
+                            {
+                                type = w.type;
+                            }
                         }
                     }
                 }

@@ -83,6 +83,13 @@ public class ProviderTests
     }
 
     [Fact]
+    public void FileWithoutReport_GivesAnEmptyList()
+    {
+        Assert.Empty(provider.GetIntellisenseData(3, "undecoded.al", "self.Click", "", ""));
+        Assert.Empty(provider.GetIntellisenseData(4, "undecoded.al", "self.Text", "", ""));
+    }
+
+    [Fact]
     public void GenerateCompletionData_FiltersByThePrefix()
     {
         ICompletionData[] items = provider.GenerateCompletionData(file, form.textArea, '.', 4, "ca", "self", "MainWindow", "Add");
