@@ -816,19 +816,31 @@ namespace devstd
 
                             foreach (IDA w in q.Fields)
                             {
-                                intelwindow.Add(w.name, new INTELIDATA(w.name, w.name, Reps[file].NameSpace, 3, null, null));
+                                if (intelwindow.ContainsKey(w.name) == false)
+                                {
+                                    intelwindow.Add(w.name, new INTELIDATA(w.name, w.name, Reps[file].NameSpace, 3, null, null));
+                                }
                             }
                             foreach (IDA w in q.Events)
                             {
-                                intelwindow.Add(w.name, new INTELIDATA(w.name, w.name, Reps[file].NameSpace, 6, null, null));
+                                if (intelwindow.ContainsKey(w.name) == false)
+                                {
+                                    intelwindow.Add(w.name, new INTELIDATA(w.name, w.name, Reps[file].NameSpace, 6, null, null));
+                                }
                             }
                             foreach (MDA w in q.Methods)
                             {
-                                intelwindow.Add(w.name, new INTELIDATA(w.name, w.name, Reps[file].NameSpace, 1, null, null));
+                                if (intelwindow.ContainsKey(w.name) == false)
+                                {
+                                    intelwindow.Add(w.name, new INTELIDATA(w.name, w.name, Reps[file].NameSpace, 1, null, null));
+                                }
                             }
                             foreach (IDA w in q.Properties)
                             {
-                                intelwindow.Add(w.name, new INTELIDATA(w.name, w.name, Reps[file].NameSpace, 4, null, null));
+                                if (intelwindow.ContainsKey(w.name) == false)
+                                {
+                                    intelwindow.Add(w.name, new INTELIDATA(w.name, w.name, Reps[file].NameSpace, 4, null, null));
+                                }
                             }
 
                             Dictionary<Type, byte> pk = FindTypeSForWord(q.basetype);
@@ -1044,7 +1056,10 @@ namespace devstd
                                         x = x.Remove(0, 1);
                                     }
 
-                                    intelwindow.Add(f.name, new INTELIDATA(f.type + " " + f.name + "(" + x + ")", f.name + "( )", "root", 1, null, null));
+                                    if (intelwindow.ContainsKey(f.name) == false)
+                                    {
+                                        intelwindow.Add(f.name, new INTELIDATA(f.type + " " + f.name + "(" + x + ")", f.name + "( )", "root", 1, null, null));
+                                    }
                                 }
                                 if (f.name == methodname)
                                 {
@@ -1068,21 +1083,30 @@ namespace devstd
                             {
                                 if (f.Modifiers.Contains("public") && f.Modifiers.Contains("static"))
                                 {
-                                    intelwindow.Add(f.name, new INTELIDATA(f.type, f.name, "root", 4, null, null));
+                                    if (intelwindow.ContainsKey(f.name) == false)
+                                    {
+                                        intelwindow.Add(f.name, new INTELIDATA(f.type, f.name, "root", 4, null, null));
+                                    }
                                 }
                             }
                             foreach (IDA f in q.Fields)
                             {
                                 if (f.Modifiers.Contains("public") && f.Modifiers.Contains("static"))
                                 {
-                                    intelwindow.Add(f.name, new INTELIDATA(f.type, f.name, "root", 3, null, null));
+                                    if (intelwindow.ContainsKey(f.name) == false)
+                                    {
+                                        intelwindow.Add(f.name, new INTELIDATA(f.type, f.name, "root", 3, null, null));
+                                    }
                                 }
                             }
                             foreach (IDA f in q.Events)
                             {
                                 if (f.Modifiers.Contains("public") && f.Modifiers.Contains("static"))
                                 {
-                                    intelwindow.Add(f.name, new INTELIDATA(f.type, f.name, "root", 6, null, null));
+                                    if (intelwindow.ContainsKey(f.name) == false)
+                                    {
+                                        intelwindow.Add(f.name, new INTELIDATA(f.type, f.name, "root", 6, null, null));
+                                    }
                                 }
                             }
 
@@ -1118,7 +1142,10 @@ namespace devstd
                                     {
                                         b1 = b1.Remove(0, 1);
                                     }
-                                    intelwindow.Add(g.Key.Name, new INTELIDATA(g.Key.Name, g.Key.Name + "(" + b1 + ")", f.Key.Namespace, 1, null, null));
+                                    if (intelwindow.ContainsKey(g.Key.Name) == false)
+                                    {
+                                        intelwindow.Add(g.Key.Name, new INTELIDATA(g.Key.Name, g.Key.Name + "(" + b1 + ")", f.Key.Namespace, 1, null, null));
+                                    }
                                 }
                             }
                         }
@@ -1158,7 +1185,10 @@ namespace devstd
                                     {
                                         b1 = b1.Remove(0, 1);
                                     }
-                                    intelwindow.Add(g.Key.Name, new INTELIDATA(g.Key.Name + "(" + b1 + ")", g.Key.Name + "( )", f.Key.Namespace, 1, null, null));
+                                    if (intelwindow.ContainsKey(g.Key.Name) == false)
+                                    {
+                                        intelwindow.Add(g.Key.Name, new INTELIDATA(g.Key.Name + "(" + b1 + ")", g.Key.Name + "( )", f.Key.Namespace, 1, null, null));
+                                    }
                                 }
                             }
                         }

@@ -90,6 +90,19 @@ public class ProviderTests
     }
 
     [Fact]
+    public void SameNameTwice_IsListedOnce()
+    {
+        string over = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllText(over, "namespace A { class B : Form { public static integer Twice(integer a) { return a; } "
+            + "public static integer Twice(integer a, integer b) { return b; } } class C { public integer Twice; } }");
+        provider.UpdateOrAdd(over);
+        Assert.Contains("Twice", provider.GetIntellisenseData(-1, over, "", "B", "").Keys);
+        Assert.Contains("Twice", provider.GetIntellisenseData(4, over, "self", "B", "").Keys);
+        Assert.Contains("WriteLine", provider.GetIntellisenseData(-1, over, "Console", "B", "").Keys);
+        Assert.Contains("WriteLine", provider.GetIntellisenseData(-1, "undecoded.al", "Console", "", "").Keys);
+    }
+
+    [Fact]
     public void GenerateCompletionData_FiltersByThePrefix()
     {
         ICompletionData[] items = provider.GenerateCompletionData(file, form.textArea, '.', 4, "ca", "self", "MainWindow", "Add");
