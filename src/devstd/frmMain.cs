@@ -60,7 +60,6 @@ namespace devstd
                 File.WriteAllText(file, textArea.Text);
                 provider.UpdateOrAdd(file);
             }
-            Shown += delegate { textArea.Select(0, 0); };
         }
 
         void textArea_KeyPress(object sender, KeyPressEventArgs e)
