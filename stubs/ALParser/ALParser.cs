@@ -1,5 +1,5 @@
 // Stand-in for the Evsavel parser ALParser (not available): an Irony grammar of Evsavel that gives
-// the parse tree that devstd's IntellisenseManager reads (term names and shape as in PLAN.md).
+// the parse tree that devstd's IntellisenseManager reads (the term names and shape it walks).
 using Irony.Parsing;
 
 namespace ALParser
