@@ -359,8 +359,8 @@ namespace devstd
                 {
                     if (f.Key.IsPublic && f.Key.IsStatic == false)
                     {
-                        if (f.Key.Attributes == (MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.HideBySig) ||
-                            f.Key.Attributes == (MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Virtual | MethodAttributes.HideBySig | MethodAttributes.VtableLayoutMask))
+                        if (f.Key.Attributes == (MethodAttributes.Public | MethodAttributes.HideBySig) ||
+                            f.Key.Attributes == (MethodAttributes.Public | MethodAttributes.Virtual | MethodAttributes.HideBySig | MethodAttributes.NewSlot))
                         {
                             string b1 = "";
                             foreach (ParameterInfo h5 in f.Value)
@@ -420,8 +420,8 @@ namespace devstd
             {
                 if (f.Key.IsPublic && f.Key.IsStatic == true)
                 {
-                    if (f.Key.Attributes == (MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Static | MethodAttributes.HideBySig | MethodAttributes.HasSecurity) ||
-                        f.Key.Attributes == (MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Static | MethodAttributes.HideBySig))
+                    if (f.Key.Attributes == (MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.HideBySig | MethodAttributes.HasSecurity) ||
+                        f.Key.Attributes == (MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.HideBySig))
                     {
                         string b1 = "";
                         foreach (ParameterInfo h5 in f.Value)
