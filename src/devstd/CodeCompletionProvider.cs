@@ -29,8 +29,8 @@ namespace devstd
             {
                 this.mainForm = mainForm;
                 keys = new List<char>();
-                keys.Add('¾');
-                keys.Add('¼');
+                keys.Add((char)Keys.OemPeriod);
+                keys.Add((char)Keys.Oemcomma);
                 keys.Add(' ');
                 keys.Add('\r');
                 keys.Add('&');
