@@ -79,7 +79,7 @@ namespace devstd
             }
         }
 
-        private string ReturnElementType(Type root, string word, string file , ref bool assign)
+        private string ReturnElementType(Type root, string word, string file , ref bool attach)
         {
             string r = "";
             if (Reps.ContainsKey(file) == false)
@@ -135,7 +135,7 @@ namespace devstd
                                 EventInfo ef = root.GetEvent(word);
                                 if (ef != null)
                                 {
-                                    assign = true;
+                                    attach = true;
                                     return ef.EventHandlerType.Name;
                                 }
                                 MethodInfo mf = Array.Find(root.GetMethods(), m => m.Name == word);
@@ -150,7 +150,7 @@ namespace devstd
 
             return r;
         }
-        private void ReflectSelf(String[] ls , String file , ref Dictionary<string, INTELIDATA> intelwindow , ref bool assign , ref bool att , String classname)
+        private void ReflectSelf(String[] ls , String file , ref Dictionary<string, INTELIDATA> intelwindow , ref bool attach , ref bool assign , String classname)
         {
             Type ls_sf = null;
             if (Reps.ContainsKey(file))
@@ -187,7 +187,7 @@ namespace devstd
 
                 for (int h = 1; h < ls.Length; h++)
                 {
-                    String type = ReturnElementType(ls_sf, ls[h] , file , ref assign);
+                    String type = ReturnElementType(ls_sf, ls[h] , file , ref attach);
                     if (type != "")
                     {
                         if (type.Contains("."))
@@ -217,14 +217,14 @@ namespace devstd
                 }
 
 
-                if (ls_sf != null && assign == false && att == false)
+                if (ls_sf != null && attach == false && assign == false)
                 {
                     ReflectType(ls_sf, ref intelwindow);
                     return;
                 }
                 else
                 {
-                    if (ls_sf != null && att == true)
+                    if (ls_sf != null && assign == true)
                     {
                         if (ls_sf.IsClass)
                         {
@@ -276,7 +276,7 @@ namespace devstd
                     }
                     else
                     {
-                        if (ls_sf != null && assign == true)
+                        if (ls_sf != null && attach == true)
                         {
                             StringBuilder nv = new StringBuilder();
                             foreach (MethodInfo i in ls_sf.GetMethods())
@@ -584,9 +584,9 @@ namespace devstd
                 if (lastword.StartsWith("self."))
                 {
                     String[] ls = lastword.Split('.');
-                    bool assign = false;
-                    bool att = true;
-                    ReflectSelf(ls, file, ref intelwindow, ref assign, ref att , classname);
+                    bool attach = false;
+                    bool assign = true;
+                    ReflectSelf(ls, file, ref intelwindow, ref attach, ref assign , classname);
                 }
                 else
                 {
@@ -800,9 +800,9 @@ namespace devstd
                 if (intelwindow.Count == 0)
                 {
                     String[] ls = lastword.Split('.');
-                    bool f1 = true;
-                    bool att = false;
-                    ReflectSelf(ls, file, ref intelwindow, ref f1, ref att, classname);
+                    bool attach = true;
+                    bool assign = false;
+                    ReflectSelf(ls, file, ref intelwindow, ref attach, ref assign, classname);
                 }
             }
             else if (state == 4)
@@ -855,9 +855,9 @@ namespace devstd
                 if (lastword.StartsWith("self"))
                 {
                     String[] ls = lastword.Split('.');
-                    bool f = false;
-                    bool att = false;
-                    ReflectSelf(ls, file, ref intelwindow, ref f, ref att , classname);
+                    bool attach = false;
+                    bool assign = false;
+                    ReflectSelf(ls, file, ref intelwindow, ref attach, ref assign , classname);
                 }
                 else
                 {
