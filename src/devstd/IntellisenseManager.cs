@@ -586,25 +586,25 @@ namespace devstd
         {
             bool res = false;
             int hit = 0;
-            int quit = line.IndexOf('"');
+            int quote = line.IndexOf('"');
 
-            if (quit != -1)
+            if (quote != -1)
             {
-                hit = quit;
+                hit = quote;
             }
-            while (quit != -1 && res == false)
+            while (quote != -1 && res == false)
             {
-                if (hit != quit && quit < pos)
+                if (hit != quote && quote < pos)
                 {
                     hit = -1;
                 }
                 if (hit == -1)
                 {
-                    hit = quit;
+                    hit = quote;
                 }
-                res = hit < pos && quit > pos;
+                res = hit < pos && quote > pos;
 
-                quit = line.IndexOf('"', quit + 1);
+                quote = line.IndexOf('"', quote + 1);
             }
 
             return res;
