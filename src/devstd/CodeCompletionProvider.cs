@@ -152,7 +152,7 @@ namespace devstd
         }
         private void ReflectSelf(String[] ls , String file , ref Dictionary<string, INTELIDATA> intelwindow , ref bool attach , ref bool assign , String classname)
         {
-            Type ls_sf = null;
+            Type elementType = null;
             if (Reps.ContainsKey(file))
             {
                 foreach (CDA q in Reps[file].Classes)
@@ -166,7 +166,7 @@ namespace devstd
                             {
                                 foreach (KeyValuePair<Type , byte> h in types)
                                 {
-                                    ls_sf = h.Key;
+                                    elementType = h.Key;
                                 }
                             }
                         }
@@ -178,7 +178,7 @@ namespace devstd
                         {
                             foreach (KeyValuePair<Type, byte> h in types)
                             {
-                                ls_sf = h.Key;
+                                elementType = h.Key;
                             }
                         }
                     }
@@ -187,18 +187,18 @@ namespace devstd
 
                 for (int h = 1; h < ls.Length; h++)
                 {
-                    String type = ReturnElementType(ls_sf, ls[h] , file , ref attach);
+                    String type = ReturnElementType(elementType, ls[h] , file , ref attach);
                     if (type != "")
                     {
                         if (type.Contains("."))
                         {
                             String[] blw = type.Split('.');
-                            Dictionary<Type, byte> types = FindTypeSForWord(blw[type.Split('.').Length - 1]);
+                            Dictionary<Type, byte> types = FindTypeSForWord(blw[blw.Length - 1]);
                             if (types.Count > 0)
                             {
                                 foreach (Type h7 in types.Keys)
                                 {
-                                    ls_sf = h7;
+                                    elementType = h7;
                                 }
                             }
                         }
@@ -209,7 +209,7 @@ namespace devstd
                             {
                                 foreach (Type h7 in types.Keys)
                                 {
-                                    ls_sf = h7;
+                                    elementType = h7;
                                 }
                             }
                         }
@@ -217,19 +217,19 @@ namespace devstd
                 }
 
 
-                if (ls_sf != null && attach == false && assign == false)
+                if (elementType != null && attach == false && assign == false)
                 {
-                    ReflectType(ls_sf, ref intelwindow);
+                    ReflectType(elementType, ref intelwindow);
                     return;
                 }
                 else
                 {
-                    if (ls_sf != null && assign == true)
+                    if (elementType != null && assign == true)
                     {
-                        if (ls_sf.IsClass)
+                        if (elementType.IsClass)
                         {
                             StringBuilder nv = new StringBuilder();
-                            foreach (System.Reflection.ConstructorInfo h4 in ls_sf.GetConstructors())
+                            foreach (ConstructorInfo h4 in elementType.GetConstructors())
                             {
                                 string b1 = "";
                                 foreach (ParameterInfo h5 in h4.GetParameters())
@@ -242,20 +242,20 @@ namespace devstd
                                     b1 = b1.Remove(0, 1);
                                 }
 
-                                nv.AppendLine(ls_sf.Name + "(" + b1 + ")");
+                                nv.AppendLine(elementType.Name + "(" + b1 + ")");
                             }
-                            intelwindow.Add(ls_sf.Name, new INTELIDATA(nv.ToString(), " new " + ls_sf.Name + " (  );", ls_sf.Namespace, 0, ls_sf, null));
+                            intelwindow.Add(elementType.Name, new INTELIDATA(nv.ToString(), " new " + elementType.Name + " (  );", elementType.Namespace, 0, elementType, null));
                         }
                         else
                         {
-                            if (ls_sf.IsEnum)
+                            if (elementType.IsEnum)
                             {
-                                intelwindow.Add(ls_sf.Name, new INTELIDATA(ls_sf.ToString(), ls_sf.Name, ls_sf.Namespace, 0, ls_sf, null));
+                                intelwindow.Add(elementType.Name, new INTELIDATA(elementType.ToString(), elementType.Name, elementType.Namespace, 0, elementType, null));
                             }
                             else
                             {
                                 StringBuilder nv = new StringBuilder();
-                                foreach (System.Reflection.ConstructorInfo h4 in ls_sf.GetConstructors())
+                                foreach (ConstructorInfo h4 in elementType.GetConstructors())
                                 {
                                     string b1 = "";
                                     foreach (ParameterInfo h5 in h4.GetParameters())
@@ -268,18 +268,18 @@ namespace devstd
                                         b1 = b1.Remove(0, 1);
                                     }
 
-                                    nv.AppendLine(ls_sf.Name + "(" + b1 + ")");
+                                    nv.AppendLine(elementType.Name + "(" + b1 + ")");
                                 }
-                                intelwindow.Add(ls_sf.Name, new INTELIDATA(nv.ToString(), " new " + ls_sf.Name + " (  );", ls_sf.Namespace, 0, ls_sf, null));
+                                intelwindow.Add(elementType.Name, new INTELIDATA(nv.ToString(), " new " + elementType.Name + " (  );", elementType.Namespace, 0, elementType, null));
                             }
                         }
                     }
                     else
                     {
-                        if (ls_sf != null && attach == true)
+                        if (elementType != null && attach == true)
                         {
                             StringBuilder nv = new StringBuilder();
-                            foreach (MethodInfo i in ls_sf.GetMethods())
+                            foreach (MethodInfo i in elementType.GetMethods())
                             {
                                 if (i.Name == "Invoke")
                                 {
@@ -294,10 +294,10 @@ namespace devstd
                                         b1 = b1.Remove(0, 1);
                                     }
 
-                                    nv.AppendLine(ls_sf.Name + "(" + b1 + ")");
+                                    nv.AppendLine(elementType.Name + "(" + b1 + ")");
                                 }
                             }
-                            intelwindow.Add(ls_sf.Name, new INTELIDATA(nv.ToString(), " new " + ls_sf.Name + " ( On" + ls[ls.Length - 1] + " );", ls_sf.Namespace, 7, ls_sf, null));
+                            intelwindow.Add(elementType.Name, new INTELIDATA(nv.ToString(), " new " + elementType.Name + " ( On" + ls[ls.Length - 1] + " );", elementType.Namespace, 7, elementType, null));
                         }
                     }
                 }
