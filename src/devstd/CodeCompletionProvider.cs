@@ -192,13 +192,13 @@ namespace devstd
                     {
                         if (type.Contains("."))
                         {
-                            String[] blw = type.Split('.');
-                            Dictionary<Type, byte> types = FindTypeSForWord(blw[blw.Length - 1]);
+                            String[] parts = type.Split('.');
+                            Dictionary<Type, byte> types = FindTypeSForWord(parts[parts.Length - 1]);
                             if (types.Count > 0)
                             {
-                                foreach (Type h7 in types.Keys)
+                                foreach (Type tp in types.Keys)
                                 {
-                                    elementType = h7;
+                                    elementType = tp;
                                 }
                             }
                         }
@@ -207,9 +207,9 @@ namespace devstd
                             Dictionary<Type, byte> types = FindTypeSForWord(type);
                             if (types.Count > 0)
                             {
-                                foreach (Type h7 in types.Keys)
+                                foreach (Type tp in types.Keys)
                                 {
-                                    elementType = h7;
+                                    elementType = tp;
                                 }
                             }
                         }
@@ -228,23 +228,23 @@ namespace devstd
                     {
                         if (elementType.IsClass)
                         {
-                            StringBuilder nv = new StringBuilder();
-                            foreach (ConstructorInfo h4 in elementType.GetConstructors())
+                            StringBuilder signatures = new StringBuilder();
+                            foreach (ConstructorInfo constructor in elementType.GetConstructors())
                             {
-                                string b1 = "";
-                                foreach (ParameterInfo h5 in h4.GetParameters())
+                                string parameters = "";
+                                foreach (ParameterInfo parameter in constructor.GetParameters())
                                 {
-                                    b1 += ", " + h5.ToString();
+                                    parameters += ", " + parameter.ToString();
                                 }
 
-                                if (b1.Length > 0)
+                                if (parameters.Length > 0)
                                 {
-                                    b1 = b1.Remove(0, 1);
+                                    parameters = parameters.Remove(0, 1);
                                 }
 
-                                nv.AppendLine(elementType.Name + "(" + b1 + ")");
+                                signatures.AppendLine(elementType.Name + "(" + parameters + ")");
                             }
-                            intelwindow.Add(elementType.Name, new INTELIDATA(nv.ToString(), " new " + elementType.Name + " (  );", elementType.Namespace, 0, elementType, null));
+                            intelwindow.Add(elementType.Name, new INTELIDATA(signatures.ToString(), " new " + elementType.Name + " (  );", elementType.Namespace, 0, elementType, null));
                         }
                         else
                         {
@@ -254,23 +254,23 @@ namespace devstd
                             }
                             else
                             {
-                                StringBuilder nv = new StringBuilder();
-                                foreach (ConstructorInfo h4 in elementType.GetConstructors())
+                                StringBuilder signatures = new StringBuilder();
+                                foreach (ConstructorInfo constructor in elementType.GetConstructors())
                                 {
-                                    string b1 = "";
-                                    foreach (ParameterInfo h5 in h4.GetParameters())
+                                    string parameters = "";
+                                    foreach (ParameterInfo parameter in constructor.GetParameters())
                                     {
-                                        b1 += ", " + h5.ToString();
+                                        parameters += ", " + parameter.ToString();
                                     }
 
-                                    if (b1.Length > 0)
+                                    if (parameters.Length > 0)
                                     {
-                                        b1 = b1.Remove(0, 1);
+                                        parameters = parameters.Remove(0, 1);
                                     }
 
-                                    nv.AppendLine(elementType.Name + "(" + b1 + ")");
+                                    signatures.AppendLine(elementType.Name + "(" + parameters + ")");
                                 }
-                                intelwindow.Add(elementType.Name, new INTELIDATA(nv.ToString(), " new " + elementType.Name + " (  );", elementType.Namespace, 0, elementType, null));
+                                intelwindow.Add(elementType.Name, new INTELIDATA(signatures.ToString(), " new " + elementType.Name + " (  );", elementType.Namespace, 0, elementType, null));
                             }
                         }
                     }
@@ -278,26 +278,26 @@ namespace devstd
                     {
                         if (elementType != null && attach == true)
                         {
-                            StringBuilder nv = new StringBuilder();
+                            StringBuilder signatures = new StringBuilder();
                             foreach (MethodInfo i in elementType.GetMethods())
                             {
                                 if (i.Name == "Invoke")
                                 {
-                                    string b1 = "";
-                                    foreach (ParameterInfo h5 in i.GetParameters())
+                                    string parameters = "";
+                                    foreach (ParameterInfo parameter in i.GetParameters())
                                     {
-                                        b1 += ", " + h5.ToString();
+                                        parameters += ", " + parameter.ToString();
                                     }
 
-                                    if (b1.Length > 0)
+                                    if (parameters.Length > 0)
                                     {
-                                        b1 = b1.Remove(0, 1);
+                                        parameters = parameters.Remove(0, 1);
                                     }
 
-                                    nv.AppendLine(elementType.Name + "(" + b1 + ")");
+                                    signatures.AppendLine(elementType.Name + "(" + parameters + ")");
                                 }
                             }
-                            intelwindow.Add(elementType.Name, new INTELIDATA(nv.ToString(), " new " + elementType.Name + " ( On" + ls[ls.Length - 1] + " );", elementType.Namespace, 7, elementType, null));
+                            intelwindow.Add(elementType.Name, new INTELIDATA(signatures.ToString(), " new " + elementType.Name + " ( On" + ls[ls.Length - 1] + " );", elementType.Namespace, 7, elementType, null));
                         }
                     }
                 }
@@ -362,19 +362,19 @@ namespace devstd
                         if (f.Key.Attributes == (MethodAttributes.Public | MethodAttributes.HideBySig) ||
                             f.Key.Attributes == (MethodAttributes.Public | MethodAttributes.Virtual | MethodAttributes.HideBySig | MethodAttributes.NewSlot))
                         {
-                            string b1 = "";
-                            foreach (ParameterInfo h5 in f.Value)
+                            string parameters = "";
+                            foreach (ParameterInfo parameter in f.Value)
                             {
-                                b1 += ", " + h5.ToString();
+                                parameters += ", " + parameter.ToString();
                             }
 
-                            if (b1.Length > 0)
+                            if (parameters.Length > 0)
                             {
-                                b1 = b1.Remove(0, 1);
+                                parameters = parameters.Remove(0, 1);
                             }
                             if (intelwindow.ContainsKey(f.Key.Name) == false)
                             {
-                                intelwindow.Add(f.Key.Name, new INTELIDATA(f.Key.Name + "(" + b1 + ")", f.Key.Name + "( )", type.Namespace, 1, null, null));
+                                intelwindow.Add(f.Key.Name, new INTELIDATA(f.Key.Name + "(" + parameters + ")", f.Key.Name + "( )", type.Namespace, 1, null, null));
                             }
                         }
                     }
@@ -423,23 +423,23 @@ namespace devstd
                     if (f.Key.Attributes == (MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.HideBySig | MethodAttributes.HasSecurity) ||
                         f.Key.Attributes == (MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.HideBySig))
                     {
-                        string b1 = "";
-                        foreach (ParameterInfo h5 in f.Value)
+                        string parameters = "";
+                        foreach (ParameterInfo parameter in f.Value)
                         {
-                            b1 += ", " + h5.ToString();
+                            parameters += ", " + parameter.ToString();
                         }
 
-                        if (b1.Length > 0)
+                        if (parameters.Length > 0)
                         {
-                            b1 = b1.Remove(0, 1);
+                            parameters = parameters.Remove(0, 1);
                         }
                         if (intelwindow.ContainsKey(f.Key.Name) == false)
                         {
-                            intelwindow.Add(f.Key.Name, new INTELIDATA(f.Key.Name + "(" + b1 + ")", f.Key.Name + "( )", type.Namespace, 1, null, null));
+                            intelwindow.Add(f.Key.Name, new INTELIDATA(f.Key.Name + "(" + parameters + ")", f.Key.Name + "( )", type.Namespace, 1, null, null));
                         }
                         else
                         {
-                            intelwindow[f.Key.Name] = new INTELIDATA(intelwindow[f.Key.Name].Description + Environment.NewLine + f.Key.Name + "(" + b1 + ")", f.Key.Name + "( )", type.Namespace, 1, null, null);
+                            intelwindow[f.Key.Name] = new INTELIDATA(intelwindow[f.Key.Name].Description + Environment.NewLine + f.Key.Name + "(" + parameters + ")", f.Key.Name + "( )", type.Namespace, 1, null, null);
                         }
                     }
                 }
@@ -708,17 +708,17 @@ namespace devstd
                                                 if (g.Key.IsPublic)
                                                 {
 
-                                                    string b1 = "";
-                                                    foreach (ParameterInfo h5 in g.Value)
+                                                    string parameters = "";
+                                                    foreach (ParameterInfo parameter in g.Value)
                                                     {
-                                                        b1 += ", " + h5.ToString();
+                                                        parameters += ", " + parameter.ToString();
                                                     }
 
-                                                    if (b1.Length > 0)
+                                                    if (parameters.Length > 0)
                                                     {
-                                                        b1 = b1.Remove(0, 1);
+                                                        parameters = parameters.Remove(0, 1);
                                                     }
-                                                    intelwindow.Add(g.Key.Name, new INTELIDATA(g.Key.Name, g.Key.Name + "(" + b1 + ")", f.Key.Namespace, 1, null, null));
+                                                    intelwindow.Add(g.Key.Name, new INTELIDATA(g.Key.Name, g.Key.Name + "(" + parameters + ")", f.Key.Namespace, 1, null, null));
                                                 }
                                             }
                                         }
@@ -749,16 +749,16 @@ namespace devstd
                                             {
                                                 if (g.Key.IsPublic)
                                                 {
-                                                    string b1 = "";
-                                                    foreach (ParameterInfo h5 in g.Value)
+                                                    string parameters = "";
+                                                    foreach (ParameterInfo parameter in g.Value)
                                                     {
-                                                        b1 += ", " + h5.ToString();
+                                                        parameters += ", " + parameter.ToString();
                                                     }
-                                                    if (b1.Length > 0)
+                                                    if (parameters.Length > 0)
                                                     {
-                                                        b1 = b1.Remove(0, 1);
+                                                        parameters = parameters.Remove(0, 1);
                                                     }
-                                                    intelwindow.Add(g.Key.Name, new INTELIDATA(g.Key.Name, g.Key.Name + "(" + b1 + ")", f.Key.Namespace, 1, null, null));
+                                                    intelwindow.Add(g.Key.Name, new INTELIDATA(g.Key.Name, g.Key.Name + "(" + parameters + ")", f.Key.Namespace, 1, null, null));
                                                 }
                                             }
                                         }
@@ -907,19 +907,19 @@ namespace devstd
                                     {
                                         if (f.Key.IsPublic && f.Key.IsStatic == false)
                                         {
-                                            string b1 = "";
-                                            foreach (ParameterInfo h5 in f.Value)
+                                            string parameters = "";
+                                            foreach (ParameterInfo parameter in f.Value)
                                             {
-                                                b1 += ", " + h5.ToString();
+                                                parameters += ", " + parameter.ToString();
                                             }
 
-                                            if (b1.Length > 0)
+                                            if (parameters.Length > 0)
                                             {
-                                                b1 = b1.Remove(0, 1);
+                                                parameters = parameters.Remove(0, 1);
                                             }
                                             if (intelwindow.ContainsKey(f.Key.Name) == false)
                                             {
-                                                intelwindow.Add(f.Key.Name, new INTELIDATA(f.Key.Name, f.Key.Name + "(" + b1 + ")", q.Namespace, 1, null, null));
+                                                intelwindow.Add(f.Key.Name, new INTELIDATA(f.Key.Name, f.Key.Name + "(" + parameters + ")", q.Namespace, 1, null, null));
                                             }
                                         }
                                     }
@@ -967,9 +967,9 @@ namespace devstd
                                                         Dictionary<Type, byte> types = FindTypeSForWord(qi.Value);
                                                         if (types.Count > 0)
                                                         {
-                                                            foreach (Type bli in types.Keys)
+                                                            foreach (Type tp in types.Keys)
                                                             {
-                                                                ReflectType(bli, ref intelwindow);
+                                                                ReflectType(tp, ref intelwindow);
                                                             }
                                                         }
                                                     }
@@ -982,9 +982,9 @@ namespace devstd
                                                         Dictionary<Type, byte> types = FindTypeSForWord(qix.Split(' ')[0]);
                                                         if (types.Count > 0)
                                                         {
-                                                            foreach (Type hfe in types.Keys)
+                                                            foreach (Type tp in types.Keys)
                                                             {
-                                                                ReflectType(hfe, ref intelwindow);
+                                                                ReflectType(tp, ref intelwindow);
                                                             }
                                                         }
                                                     }
@@ -1133,18 +1133,18 @@ namespace devstd
                             {
                                 if (g.Key.IsPublic)
                                 {
-                                    string b1 = "";
-                                    foreach (ParameterInfo h5 in g.Value)
+                                    string parameters = "";
+                                    foreach (ParameterInfo parameter in g.Value)
                                     {
-                                        b1 += ", " + h5.ToString();
+                                        parameters += ", " + parameter.ToString();
                                     }
-                                    if (b1.Length > 0)
+                                    if (parameters.Length > 0)
                                     {
-                                        b1 = b1.Remove(0, 1);
+                                        parameters = parameters.Remove(0, 1);
                                     }
                                     if (intelwindow.ContainsKey(g.Key.Name) == false)
                                     {
-                                        intelwindow.Add(g.Key.Name, new INTELIDATA(g.Key.Name, g.Key.Name + "(" + b1 + ")", f.Key.Namespace, 1, null, null));
+                                        intelwindow.Add(g.Key.Name, new INTELIDATA(g.Key.Name, g.Key.Name + "(" + parameters + ")", f.Key.Namespace, 1, null, null));
                                     }
                                 }
                             }
@@ -1176,18 +1176,18 @@ namespace devstd
                             {
                                 if (g.Key.IsPublic)
                                 {
-                                    string b1 = "";
-                                    foreach (ParameterInfo h5 in g.Value)
+                                    string parameters = "";
+                                    foreach (ParameterInfo parameter in g.Value)
                                     {
-                                        b1 += ", " + h5.ToString();
+                                        parameters += ", " + parameter.ToString();
                                     }
-                                    if (b1.Length > 0)
+                                    if (parameters.Length > 0)
                                     {
-                                        b1 = b1.Remove(0, 1);
+                                        parameters = parameters.Remove(0, 1);
                                     }
                                     if (intelwindow.ContainsKey(g.Key.Name) == false)
                                     {
-                                        intelwindow.Add(g.Key.Name, new INTELIDATA(g.Key.Name + "(" + b1 + ")", g.Key.Name + "( )", f.Key.Namespace, 1, null, null));
+                                        intelwindow.Add(g.Key.Name, new INTELIDATA(g.Key.Name + "(" + parameters + ")", g.Key.Name + "( )", f.Key.Namespace, 1, null, null));
                                     }
                                 }
                             }
